@@ -10,6 +10,9 @@ using Autodesk.Revit.UI.Selection;
 
 namespace Align_ViewPorts_By_Grids.Model
 {
+    // The namespace Align_ViewPorts_By_Grids.View would hide Revit's View here.
+    using View = Autodesk.Revit.DB.View;
+
     /// <summary>
     /// Holds the selected sheets, the reference sheet index and the chosen corner for the alignment
     /// window, and raises PropertyChanged for the bound lists.
