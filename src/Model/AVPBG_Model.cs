@@ -222,6 +222,8 @@ namespace Align_ViewPorts_By_Grids.Model
 
             if (this.combo_sheets.Count > 0)
             {
+                // The reference's point is recomputed first, so each sheet is compared with its point for the same corner.
+                this.sheets[this.selected_sheet_index].AlignPoint = this.get_alignment_point(this.sheets[this.selected_sheet_index]);
                 foreach (Sheet2Align s2a in this.sheets)
                 {
                     // A sheet whose point is too close to the reference is marked OK, using the
