@@ -87,5 +87,87 @@ namespace Align_ViewPorts_By_Grids.Tests
             Assert.False(vm.AVPBG_Model.nothing_selected);
             Assert.True(vm.AlignEnabled);
         }
+        [Fact]
+        public void NothingUsableSelectedLeavesTheListEmptyAndAlignDisabled()
+        {
+            // Parallel grids: the plan has no crossing.
+            new Grid(doc, "A", Line.CreateBound(new XYZ(0, 0, 0), new XYZ(0, 100, 0)));
+            new Grid(doc, "B", Line.CreateBound(new XYZ(50, 0, 0), new XYZ(50, 100, 0)));
+            PlanSheet("A101", 0.2, 0.2);
+            SectionSheet("A102");
+            selected.Add(new FilteredElementCollector(doc).WherePasses(new ElementCategoryFilter(BuiltInCategory.OST_Grids)).ToElements()[0].Id);
+
+            AVPBG_ViewModel vm = Open();
+            vm.ButtonAlign.Execute(null);
+
+            Assert.True(vm.AVPBG_Model.nothing_selected);
+            Assert.Empty(vm.Sheets);
+            Assert.Empty(vm.ComboSheets);
+            Assert.False(vm.AlignEnabled);
+        }
+
+        [Fact]
+        public void StatusesFollowTheReferenceSheet()
+        {
+            CrossingGrids();
+            PlanSheet("A101", 0.2, 0.2);
+            PlanSheet("A102", 0.3, 0.25);
+            AVPBG_ViewModel vm = Open();
+
+            vm.SelectedSheetIndex = 1;
+
+            Assert.Equal(new[] { "Different", "OK" }, vm.Sheets.Select(s => s.Status));
+        }
+
+        [Fact]
+        public void CornerChangeRecomputesEveryPointAndStatusAgainstTheReference()
+        {
+            CrossingGrids();
+            PlanSheet("A101", 0.2, 0.2);
+            PlanSheet("A102", 0.2, 0.2);
+            PlanSheet("A103", 0.3, 0.25);
+            AVPBG_ViewModel vm = Open();
+            vm.SelectedSheetIndex = 1;
+
+            vm.SelectedAlignmentIndex = 3;
+
+            AssertPoint(0.7, 0.4, vm.Sheets[0].AlignPoint);
+            AssertPoint(0.7, 0.4, vm.Sheets[1].AlignPoint);
+            AssertPoint(0.8, 0.45, vm.Sheets[2].AlignPoint);
+            Assert.Equal(new[] { "OK", "OK", "Different" }, vm.Sheets.Select(s => s.Status));
+        }
+
+        [Fact]
+        public void AlignMovesEveryOtherViewportOntoTheReference()
+        {
+            CrossingGrids();
+            Viewport reference = PlanSheet("A101", 0.2, 0.2);
+            Viewport second = PlanSheet("A102", 0.3, 0.25);
+            Viewport third = PlanSheet("A103", 0.25, 0.1);
+            AVPBG_ViewModel vm = Open();
+
+            vm.ButtonAlign.Execute(null);
+
+            AssertPoint(0.1, 0.1, reference.GetBoxOutline().MinimumPoint);
+            AssertPoint(0.1, 0.1, second.GetBoxOutline().MinimumPoint);
+            AssertPoint(0.9, 1.1, third.GetBoxOutline().MaximumPoint);
+            Assert.False(doc.IsModifiable);
+            Assert.All(vm.Sheets, s => AssertPoint(0.2, 1.0, s.AlignPoint));
+            Assert.Equal(new[] { "OK", "OK", "OK" }, vm.Sheets.Select(s => s.Status));
+        }
+
+        [Fact]
+        public void CloseRaisesOnRequestClose()
+        {
+            CrossingGrids();
+            PlanSheet("A101", 0.2, 0.2);
+            AVPBG_ViewModel vm = Open();
+            bool closed = false;
+            vm.AVPBG_Model.OnRequestClose += (s, e) => closed = true;
+
+            vm.ButtonClose.Execute(null);
+
+            Assert.True(closed);
+        }
     }
 }
