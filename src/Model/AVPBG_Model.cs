@@ -222,7 +222,8 @@ namespace Align_ViewPorts_By_Grids.Model
 
             if (this.combo_sheets.Count > 0)
             {
-                // The reference's point is recomputed first, so each sheet is compared with its point for the same corner.
+                // The reference's point is recomputed first, so that each sheet is compared with
+                // the reference's point for the same corner.
                 this.sheets[this.selected_sheet_index].AlignPoint = this.get_alignment_point(this.sheets[this.selected_sheet_index]);
                 foreach (Sheet2Align s2a in this.sheets)
                 {
