@@ -62,12 +62,10 @@ namespace Autodesk.Revit.DB
     {
         protected Element(Document document)
         {
-            Document = document;
             Id = document.Add(this);
         }
 
         public ElementId Id { get; }
-        public Document Document { get; }
         public string Name { get; set; }
         // The view that owns a view-specific element, such as a sheet its viewports.
         public ElementId OwnerViewId { get; protected set; } = ElementId.InvalidElementId;

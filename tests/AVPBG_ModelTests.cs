@@ -18,12 +18,13 @@ namespace Align_ViewPorts_By_Grids.Tests
         private readonly List<ElementId> selected = new List<ElementId>();
 
         // Grids A and B run along y, 1 and 2 along x; they cross at (0,20), (0,80), (50,20) and (50,80).
-        private void CrossingGrids()
+        private Grid CrossingGrids()
         {
-            new Grid(doc, "A", Line.CreateBound(new XYZ(0, 0, 0), new XYZ(0, 100, 0)));
+            Grid a = new Grid(doc, "A", Line.CreateBound(new XYZ(0, 0, 0), new XYZ(0, 100, 0)));
             new Grid(doc, "B", Line.CreateBound(new XYZ(50, 0, 0), new XYZ(50, 100, 0)));
             new Grid(doc, "1", Line.CreateBound(new XYZ(-10, 20, 0), new XYZ(60, 20, 0)));
             new Grid(doc, "2", Line.CreateBound(new XYZ(-10, 80, 0), new XYZ(60, 80, 0)));
+            return a;
         }
 
         // A selected sheet whose plan, at 1:100, has the model origin at (x, y) on the sheet and a
@@ -69,11 +70,11 @@ namespace Align_ViewPorts_By_Grids.Tests
         [Fact]
         public void ReadsTheSelectedSheetsWithPlanViewportsAndCrossings()
         {
-            CrossingGrids();
+            Grid a = CrossingGrids();
             PlanSheet("A101", 0.2, 0.2);
             SectionSheet("A102");
             PlanSheet("A103", 0.3, 0.25);
-            selected.Add(new FilteredElementCollector(doc).WherePasses(new ElementCategoryFilter(BuiltInCategory.OST_Grids)).ToElements()[0].Id);
+            selected.Add(a.Id);
 
             AVPBG_ViewModel vm = Open();
 
@@ -91,11 +92,11 @@ namespace Align_ViewPorts_By_Grids.Tests
         public void NothingUsableSelectedLeavesTheListEmptyAndAlignDisabled()
         {
             // Parallel grids: the plan has no crossing.
-            new Grid(doc, "A", Line.CreateBound(new XYZ(0, 0, 0), new XYZ(0, 100, 0)));
+            Grid a = new Grid(doc, "A", Line.CreateBound(new XYZ(0, 0, 0), new XYZ(0, 100, 0)));
             new Grid(doc, "B", Line.CreateBound(new XYZ(50, 0, 0), new XYZ(50, 100, 0)));
             PlanSheet("A101", 0.2, 0.2);
             SectionSheet("A102");
-            selected.Add(new FilteredElementCollector(doc).WherePasses(new ElementCategoryFilter(BuiltInCategory.OST_Grids)).ToElements()[0].Id);
+            selected.Add(a.Id);
 
             AVPBG_ViewModel vm = Open();
             vm.ButtonAlign.Execute(null);
