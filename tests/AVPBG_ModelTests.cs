@@ -32,22 +32,23 @@ namespace Align_ViewPorts_By_Grids.Tests
         // (x, y + 0.8), its bottom right one at (x + 0.5, y + 0.2).
         private Viewport PlanSheet(string number, double x, double y)
         {
-            ViewSheet sheet = new ViewSheet(doc, number);
-            Transform toSheet = Transform.Identity.ScaleBasis(0.01);
-            toSheet.Origin = new XYZ(x, y, 0);
-            selected.Add(sheet.Id);
-            return new Viewport(doc, sheet.Id, new ViewPlan(doc, "Plan " + number).Id,
-                                new Outline(new XYZ(x - 0.1, y - 0.1, 0), new XYZ(x + 0.7, y + 0.9, 0)), toSheet);
+            return SelectedSheet(number, new ViewPlan(doc, "Plan " + number), x, y);
         }
 
         // A selected sheet that shows only a section.
         private void SectionSheet(string number)
         {
+            SelectedSheet(number, new ViewSection(doc, "Section " + number), 0, 0);
+        }
+
+        private Viewport SelectedSheet(string number, Autodesk.Revit.DB.View view, double x, double y)
+        {
             ViewSheet sheet = new ViewSheet(doc, number);
             Transform toSheet = Transform.Identity.ScaleBasis(0.01);
-            new Viewport(doc, sheet.Id, new ViewSection(doc, "Section " + number).Id,
-                         new Outline(new XYZ(0, 0, 0), new XYZ(1, 1, 0)), toSheet);
+            toSheet.Origin = new XYZ(x, y, 0);
             selected.Add(sheet.Id);
+            return new Viewport(doc, sheet.Id, view.Id,
+                                new Outline(new XYZ(x - 0.1, y - 0.1, 0), new XYZ(x + 0.7, y + 0.9, 0)), toSheet);
         }
 
         // Joins the view model and the model as AVPBG_Application.Execute does.
