@@ -43,7 +43,7 @@ namespace Align_ViewPorts_By_Grids
             //Flag to check if tab was created
             bool tab_created = true;
             //The name of the panel where all the PushButtons are to be grouped.
-            string ribbon_tab_name = "Tools";
+            string ribbon_panel_name = "Tools";
 
             //Tab name
             string tab_name = "Telsatra Labs";
@@ -73,12 +73,12 @@ namespace Align_ViewPorts_By_Grids
             if (tab_created == true)
             {
                 //Create Panel for PushButtons
-                ribbon_panel = GetOrCreateRibbonPanel(application, tab_name, ribbon_tab_name);
+                ribbon_panel = GetOrCreateRibbonPanel(application, tab_name, ribbon_panel_name);
             }
             else
             {
                 //Create Panel for PushButtons
-                ribbon_panel = GetOrCreateRibbonPanel(application, "", ribbon_tab_name);
+                ribbon_panel = GetOrCreateRibbonPanel(application, "", ribbon_panel_name);
             }
 
             //Create and show PushButtons

@@ -291,18 +291,16 @@ namespace Align_ViewPorts_By_Grids.Model
                         XYZ intersecpoint = ira[0].XYZPoint;
 
                         // Check for uniqueness
-                        bool is_unique = false;
+                        bool is_duplicate = false;
                         foreach (XYZ xyz in intersections)
                         {
                             if (xyz.IsAlmostEqualTo(intersecpoint))
                             {
-                                // Despite its name, this flag is true when a matching point
-                                // already exists, so the point is added only when it stays false.
-                                is_unique = true;
+                                is_duplicate = true;
                                 break;
                             }
                         }
-                        if (!is_unique)
+                        if (!is_duplicate)
                         {
                             sti += g1.Name + "  intersect " + g2.Name + "\n";
                             intersections.Add(intersecpoint);
