@@ -124,10 +124,10 @@ namespace Align_ViewPorts_By_Grids.Model
 
             #region INIT Sheets for Grid MGMT
 
-            Selection sel2 = uidoc.Selection;
-            if (sel2 != null)
+            Selection selection = uidoc.Selection;
+            if (selection != null)
             {
-                foreach(ElementId id in sel2.GetElementIds())
+                foreach(ElementId id in selection.GetElementIds())
                 {
                     Element e = doc.GetElement(id);
                     if (e is ViewSheet)
@@ -321,7 +321,7 @@ namespace Align_ViewPorts_By_Grids.Model
         /// <returns></returns>
         public XYZ get_alignment_point(Sheet2Align sheet2Align)
         {
-            IList<XYZ> sheet2align_10ft_inters = this.translate_from_world_2_sheet(sheet2Align);
+            IList<XYZ> sheet_intersections = this.translate_from_world_2_sheet(sheet2Align);
 
             // The corners are taken from the viewport box outline in sheet coordinates, so they
             // share a space with the translated intersection points.
@@ -342,19 +342,19 @@ namespace Align_ViewPorts_By_Grids.Model
                     // example, points at distances 0.2 and 0.5 from the corner sort to 0.5, 0.2,
                     // reverse to 0.2, 0.5, and 0.2 wins. An empty list would throw here, which is
                     // why callers only reach this when Intersections.Count is above zero.
-                    return sheet2align_10ft_inters.OrderByDescending(p => p.DistanceTo(top_left_point)).Reverse().ToList()[0];
+                    return sheet_intersections.OrderByDescending(p => p.DistanceTo(top_left_point)).Reverse().ToList()[0];
                 // Top Right
                 case 1:
                     XYZ top_right_p = new XYZ(top_right_point.X, top_right_point.Y, 0);
-                    return sheet2align_10ft_inters.OrderByDescending(p => p.DistanceTo(top_right_p)).Reverse().ToList()[0];
+                    return sheet_intersections.OrderByDescending(p => p.DistanceTo(top_right_p)).Reverse().ToList()[0];
                 // Bottom Left
                 case 2:
                     XYZ bottom_left_point = new XYZ(bot_left_point.X, bot_left_point.Y, 0);
-                    return sheet2align_10ft_inters.OrderByDescending(p => p.DistanceTo(bottom_left_point)).Reverse().ToList()[0];
+                    return sheet_intersections.OrderByDescending(p => p.DistanceTo(bottom_left_point)).Reverse().ToList()[0];
                 // Bottom Right
                 case 3:
                     XYZ bottom_right_point = new XYZ(top_right_point.X, bot_left_point.Y, 0);
-                    return sheet2align_10ft_inters.OrderByDescending(p => p.DistanceTo(bottom_right_point)).Reverse().ToList()[0];
+                    return sheet_intersections.OrderByDescending(p => p.DistanceTo(bottom_right_point)).Reverse().ToList()[0];
                 default:
                     return null;
             }
