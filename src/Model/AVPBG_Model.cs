@@ -144,7 +144,7 @@ namespace Align_ViewPorts_By_Grids.Model
                             {
                                 temp_sheet.View = v; //select the view
                                 temp_sheet.Viewport = el as Viewport;
-                                temp_sheet.Grids = Utilities.get_elements_of_category_in_view(BuiltInCategory.OST_Grids, v, doc).Cast<Grid>().ToList<Grid>(); ;
+                                temp_sheet.Grids = Utilities.get_elements_of_category_in_view(BuiltInCategory.OST_Grids, v, doc).Cast<Grid>().ToList<Grid>();
 
                                 temp_sheet.Intersections = get_intersections(temp_sheet.Grids);
 
@@ -265,17 +265,14 @@ namespace Align_ViewPorts_By_Grids.Model
         private IList<XYZ> get_intersections(IList<Grid> grids)
         {
             IList<XYZ> intersections = new List<XYZ>();
-            string sti = "";
             foreach(Grid g1 in grids)
             {
-                sti += g1.Name + "\n\n";
                 Curve c1 = g1.Curve;
                 foreach (Grid g2 in grids)
                 {
                     // Check if we are comparing the same grid
                     if (g1.Id == g2.Id)
                     {
-                        sti += g1.Name + "==" + g2.Name + "\n";
                         continue;
                     }
                     Curve c2 = g2.Curve;
@@ -302,7 +299,6 @@ namespace Align_ViewPorts_By_Grids.Model
                         }
                         if (!is_duplicate)
                         {
-                            sti += g1.Name + "  intersect " + g2.Name + "\n";
                             intersections.Add(intersecpoint);
                         }
                     }
@@ -345,12 +341,10 @@ namespace Align_ViewPorts_By_Grids.Model
                     return sheet_intersections.OrderByDescending(p => p.DistanceTo(top_left_point)).Reverse().ToList()[0];
                 // Top Right
                 case 1:
-                    XYZ top_right_p = new XYZ(top_right_point.X, top_right_point.Y, 0);
-                    return sheet_intersections.OrderByDescending(p => p.DistanceTo(top_right_p)).Reverse().ToList()[0];
+                    return sheet_intersections.OrderByDescending(p => p.DistanceTo(top_right_point)).Reverse().ToList()[0];
                 // Bottom Left
                 case 2:
-                    XYZ bottom_left_point = new XYZ(bot_left_point.X, bot_left_point.Y, 0);
-                    return sheet_intersections.OrderByDescending(p => p.DistanceTo(bottom_left_point)).Reverse().ToList()[0];
+                    return sheet_intersections.OrderByDescending(p => p.DistanceTo(bot_left_point)).Reverse().ToList()[0];
                 // Bottom Right
                 case 3:
                     XYZ bottom_right_point = new XYZ(top_right_point.X, bot_left_point.Y, 0);
